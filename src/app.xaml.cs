@@ -22,6 +22,7 @@ namespace LockClient
             if (full == true)
             {
                 mw.WindowState = WindowState.Maximized;
+                mw.Show();
             }
             else
             {
