@@ -20,14 +20,11 @@ namespace LockClient
             InitializeComponent();
             
 
-            System.Windows.Controls.Image myImage = new System.Windows.Controls.Image();
             System.Windows.Media.Imaging.BitmapImage imageSource = new System.Windows.Media.Imaging.BitmapImage();
             imageSource.BeginInit();
             imageSource.UriSource = new Uri(@"C:\Windows\ClientControl\lock\lock.png");
             imageSource.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
             imageSource.EndInit();
-
-            myImage.Source = imageSource;
 
             LockScreen.Source = imageSource;
 
